@@ -1,0 +1,5 @@
+public enum ScrollListAxis
+{
+    Vertical,
+    Horizontal
+}
