@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
 using Newtonsoft.Json;
-using UnityEngine.SocialPlatforms;
 
 public class SocketManager : MonoBehaviour
 {
@@ -43,7 +42,7 @@ public class SocketManager : MonoBehaviour
     bool canSimulate;
     private void SimulateBets(float countDownTimer, float totalTime, GameManager.States state)
     {
-        if (state != GameManager.States.Count)
+        if (state != GameManager.States.Running)
             return;
         if (!allowSimulatedBets)
             return;
