@@ -6,8 +6,8 @@ using UnityEngine;
 
 public static class Crypto
 {
-    private const string Key = "YOUR_AES_KEY_AS_64_HEX_CHARS";
-    private const string IV = "YOUR_AES_IV_AS_32_HEX_CHARS";
+    private const string Key = "cb71c8db2de00432a68507d10ee5a13f38ecbf66b9843bedacf7c920cf5ce089";
+    private const string IV = "a4658d83d4ef606af02b888fadb295b1";
 
     public static string Encrypt(string plainText)
     {

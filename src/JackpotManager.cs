@@ -13,8 +13,8 @@ using UnityEngine.Networking;
 
 public class JackpotManager : MonoBehaviour
 {
-    public static string JackpotContributionApi { get; } = "https://cashier-service.example/cashier/v1/game/jackpot/agentContribution2";
-    public static string JackpotApi { get; } = "https://cashier-service.example/cashier/v1/game/jackpot";
+    public static string JackpotContributionApi { get; } = (Environment.GetEnvironmentVariable("CASHIER_SERVICE") ?? "https://cashier-service.example") + "/cashier/v1/game/jackpot/agentContribution2";
+    public static string JackpotApi { get; } = (Environment.GetEnvironmentVariable("CASHIER_SERVICE") ?? "https://cashier-service.example") + "/cashier/v1/game/jackpot";
 
     [SerializeField] private GameObject _jackpotPrefab;
 

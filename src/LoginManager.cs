@@ -100,7 +100,7 @@ public class LoginManager : MonoBehaviour
         form.AddField("username", _username);
         form.AddField("password", _password);
 
-        string url = "https://auth-service.example/v1/auth/login";
+        string url = (Environment.GetEnvironmentVariable("AUTH_SERVICE") ?? "https://auth-service.example") + "/v1/auth/login";
 
         UnityWebRequest webRequest = UnityWebRequest.Post(url, form);
 

@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 
 public class SocketManager : MonoBehaviour
 {
-    public  static string WebSocketApi { get; } = "https://game-socket.example";
+    public  static string WebSocketApi { get; } = Environment.GetEnvironmentVariable("GAME_SOCKET") ?? "https://game-socket.example";
     public static string SimBetKey { get; } = "SimBet";
     public  static bool allowSimulatedBets { get; private set; } = false;
     public  SocketIOClient.SocketIO socket { get; private set; }
