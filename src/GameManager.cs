@@ -163,7 +163,7 @@ public class GameManager : MonoBehaviour
 
         jackpotManager.GetJackpot();
         
-        Resolutions.LoadResolutionSettings(ResolutionSettings.ResKey);
+        Resolutions.LoadResolutionSettings(ResolutionSettings.FullScreenKey);
     }
 
     private void Update()

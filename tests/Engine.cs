@@ -2,6 +2,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,18 +25,63 @@ static class Engine
 
     public static bool Until(Func<bool> condition, float seconds = 10) => EngineHost.Run(condition, seconds);
 
-    /// <summary>Sets or reads a serialized field as the inspector would.</summary>
-    public static void Set(object target, string field, object value) => Field(target.GetType(), field).SetValue(target, value);
-
-    public static T Get<T>(object target, string field) => (T)Field(target.GetType(), field).GetValue(target);
-
-    private static FieldInfo Field(Type type, string name)
+    /// <summary>Reads a field, private ones included.</summary>
+    public static T Get<T>(object target, string field)
     {
-        for (var t = type; t != null; t = t.BaseType)
+        for (var t = target.GetType(); t != null; t = t.BaseType)
         {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-            if (f != null) return f;
+            var info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (info != null) return (T)info.GetValue(target);
         }
-        throw new MissingFieldException(type.Name, name);
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+}
+
+/// <summary>The example's scenes on the engine stand-in, with the stand-in server.</summary>
+static class Game
+{
+    public static LoginManager LoginScreen()
+    {
+        Engine.Empty();
+        Scenes.Register();
+        EngineHost.Start(0);
+        Engine.Frames(1);
+        return Object.FindObjectOfType<LoginManager>();
+    }
+
+    /// <summary>Logs in through the login scene as a user types, then runs until the game scene has a round.</summary>
+    public static GameManager LogIn()
+    {
+        LoginScreen();
+        return Enter();
+    }
+
+    public static GameManager Enter()
+    {
+        Program.Handle("username cashier1");
+        Program.Handle("password secret1");
+        Program.Handle("login");
+        Assert.True(Engine.Until(() => Object.FindObjectOfType<GameManager>()?.CrashData.roundId != null), "game scene with rounds");
+        return Object.FindObjectOfType<GameManager>();
+    }
+
+    public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+    /// <summary>Runs until the next countdown has just begun, so bets can still be placed.</summary>
+    public static void NextCountdown(GameManager game)
+    {
+        Engine.Until(() => game.State != GameManager.States.Running);
+        Assert.True(Engine.Until(() => game.State == GameManager.States.Running && game.CrashData.timerCountdown >= 3), "a countdown");
+    }
+
+    /// <summary>Collects what the program prints while the action runs.</summary>
+    public static string Printed(System.Action action)
+    {
+        var old = System.Console.Out;
+        var writer = new System.IO.StringWriter();
+        System.Console.SetOut(writer);
+        try { action(); }
+        finally { System.Console.SetOut(old); }
+        return writer.ToString();
     }
 }

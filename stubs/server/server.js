@@ -17,6 +17,7 @@ const cfg = {
   secondMs: env('SECOND_MS', 1000),
   flightTickMs: env('FLIGHT_TICK_MS', 100),
   oddsStep: env('ODDS_STEP', 0.01),
+  minOdds: env('MIN_ODDS', 1.01),
   maxOdds: env('MAX_ODDS', 10),
 };
 
@@ -43,7 +44,7 @@ const roundIds = [];
 
 function crashPoint() {
   const odds = Math.floor(99 / (1 - Math.random())) / 100;
-  return round2(Math.min(cfg.maxOdds, Math.max(1.01, odds)));
+  return round2(Math.min(cfg.maxOdds, Math.max(cfg.minOdds, odds)));
 }
 
 function newRound() {
