@@ -17,6 +17,7 @@ public class SocketManager : MonoBehaviour
     public static event Action<bool> OnConnection;
 
     System.Action _callbacks;
+    readonly object _callbacksLock = new object();
 
     public bool Connected
     {
@@ -119,8 +120,9 @@ public class SocketManager : MonoBehaviour
 
     private void Update()
     {
-        _callbacks?.Invoke();
-        _callbacks = null;
+        System.Action callbacks;
+        lock (_callbacksLock) { callbacks = _callbacks; _callbacks = null; }
+        callbacks?.Invoke();
     }
     private void StartSocket()
     {
@@ -166,7 +168,7 @@ public class SocketManager : MonoBehaviour
     {
         socket.OnConnected += (s, e) =>
         {
-            _callbacks += () => callback(s, e);
+            lock (_callbacksLock) _callbacks += () => callback(s, e);
         };
     }
 
@@ -174,14 +176,14 @@ public class SocketManager : MonoBehaviour
     {
         socket.OnDisconnected += (s, e) =>
         {
-            _callbacks += () => callback(s, e);
+            lock (_callbacksLock) _callbacks += () => callback(s, e);
         };
     }
     public void SubscribeEventToSocket(string eventName, System.Action<SocketIOResponse> callback)
     {
         socket.On(eventName, (SocketIOResponse res) =>
         {
-            _callbacks += () => callback(res);
+            lock (_callbacksLock) _callbacks += () => callback(res);
         });
     }
     public async Task EmitAsyncWithAckNTimeout(string eventName, System.Action<SocketIOResponse> callback, float timeout, params object[] data)

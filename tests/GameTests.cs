@@ -84,7 +84,7 @@ public class GameTests
         var start = plane.transform.position;
         Assert.True(Engine.Until(() => game.CrashData.currentOdds > 1.2f));
         Assert.Contains("HideLandingGear", Engine.Get<Animator>(plane, "_animator").triggers);
-        Assert.True(plane.transform.position.y > start.y, "climbing " + start + plane.transform.position + Engine.Get<Airplane.AirplaneState>(plane, "_state"));
+        Assert.True(plane.transform.position.y > start.y, "climbing");
         Assert.True(trajectory.enabled);
         Assert.True(vertical.GetFloat("_time") > 0);
         Assert.True(highlight.color.a > 0, "tinted by the odds");
