@@ -82,7 +82,7 @@ public class GameTests
         Game.NextCountdown(game);
         Engine.Until(() => game.State == GameManager.States.Flying);
         var start = plane.transform.position;
-        Assert.True(Engine.Until(() => game.CrashData.currentOdds > 1.2f));
+        Assert.True(Engine.Until(() => game.State == GameManager.States.Flying && game.CrashData.currentOdds > 1.2f));
         Assert.Contains("HideLandingGear", Engine.Get<Animator>(plane, "_animator").triggers);
         Assert.True(plane.transform.position.y > start.y, "climbing");
         Assert.True(trajectory.enabled);

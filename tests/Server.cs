@@ -32,7 +32,7 @@ static class Server
         info.Environment["WAIT_SECONDS"] = "2";
         info.Environment["FLIGHT_TICK_MS"] = "40";
         info.Environment["ODDS_STEP"] = "0.02";
-        info.Environment["MIN_ODDS"] = "1.3";
+        info.Environment["MIN_ODDS"] = "1.4";
         info.Environment["MAX_ODDS"] = "1.6";
         var process = Process.Start(info);
         AppDomain.CurrentDomain.ProcessExit += (_, _) => process.Kill();
