@@ -16,6 +16,7 @@ public class HelpersTests
     {
         Game.LogIn();
         Game.Find<SocketManager>().gameObject.SetActive(false);
+        Game.Find<JackpotAnimController>().gameObject.SetActive(false);
         var listener = new GameObject("SocketTest", typeof(SocketIOCommunicator));
         listener.AddComponent<SocketTest>();
         Jackpot? dropped = null;
