@@ -114,8 +114,9 @@ public class GameTests
             windInFlight = wind.Volume;
             Engine.Until(() => game.State == GameManager.States.Running);
         });
+        // SocketIOClient may hand over two close events out of order, so a take-off or crash can repeat.
         var sounds = string.Join(",", printed.Split('\n').Where(l => l.StartsWith("Sound: ")).Select(l => l.Trim().Substring(7)));
-        Assert.True(System.Text.RegularExpressions.Regex.IsMatch(sounds, "AirplaneStart,(Beep,)?AirplaneLoop,(Beep,)?PlaneExplosion,AirplaneStart$"), sounds);
+        Assert.True(System.Text.RegularExpressions.Regex.IsMatch(sounds, "AirplaneStart,(Beep,)?AirplaneLoop,(Beep,|PlaneExplosion,)*Beep,(Beep,|PlaneExplosion,)*PlaneExplosion,AirplaneStart$"), sounds);
         Assert.True(windInFlight > 0.4f, "wind rises with the odds");
         Assert.Equal(0, wind.Volume);
     }
