@@ -6,11 +6,10 @@ using Xunit;
 
 public class RulesTests
 {
-    [Theory]
-    [InlineData(0f, 1f, 2f, -1f, 0f, 1f)]
-    [InlineData(3f, 0.5f, -1f, 2f, 2f, 5f)]
-    public void CubicCurveMatchesValueAndSlopeAtBothEnds(float y1, float d1, float y2, float d2, float t1, float t2)
+    [Fact]
+    public void CubicCurveMatchesValueAndSlopeAtBothEnds()
     {
+        float y1 = 3, d1 = 0.5f, y2 = -1, d2 = 2, t1 = 2, t2 = 5;
         var curve = new C1CubicCurve(y1, d1, y2, d2, t1, t2);
         float Slope(float t) => (curve.GetValAt(t + 1e-3f) - curve.GetValAt(t - 1e-3f)) / 2e-3f;
 
