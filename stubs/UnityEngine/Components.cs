@@ -64,7 +64,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => _values[name] = value;
         public float GetFloat(string name) => _values.TryGetValue(name, out var v) ? (float)v : 0f;
         public void SetColor(string name, Color value) => _values[name] = value;
-        public Color GetColor(string name) => _values.TryGetValue(name, out var v) ? (Color)v : default;
         public void SetTextureOffset(string name, Vector2 value) => _values[name + "_Offset"] = value;
         public Vector2 GetTextureOffset(string name) => _values.TryGetValue(name + "_Offset", out var v) ? (Vector2)v : default;
     }

@@ -20,8 +20,6 @@ namespace UnityEngine
 
         public static GameObject Instantiate(GameObject original, Transform parent) => EngineHost.Clone(original, parent);
 
-        public static GameObject Instantiate(GameObject original) => EngineHost.Clone(original, null);
-
         public static void Destroy(Object obj) => EngineHost.destroyQueue.Add(obj);
 
         public static T FindObjectOfType<T>() where T : Object =>
@@ -119,8 +117,6 @@ namespace UnityEngine
                 EngineHost.coroutines.Add(coroutine);
             return coroutine;
         }
-
-        public void StopAllCoroutines() => EngineHost.coroutines.RemoveAll(c => c.owner == this);
     }
 
     public class Transform : Component
@@ -140,7 +136,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
 
         public Transform parent
         {
@@ -355,7 +350,7 @@ namespace UnityEngine
 
         private static void DestroyNow(Object obj)
         {
-            var go = obj as GameObject ?? (obj as Component)?.gameObject;
+            var go = obj as GameObject;
             if (go == null || go.destroyed)
                 return;
             if (go.activeInHierarchy)

@@ -49,7 +49,7 @@ namespace UnityEngine.Networking
         public override bool isDone => webRequest.isDone;
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -62,8 +62,6 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; }
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
         public bool isDone => _done;
 
         public UnityWebRequest(string url, string method)
@@ -102,18 +100,13 @@ namespace UnityEngine.Networking
                 using var response = await client.SendAsync(message).ConfigureAwait(false);
                 var body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 if (downloadHandler != null) downloadHandler.data = body;
-                responseCode = (long)response.StatusCode;
                 result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
-                error = response.IsSuccessStatusCode ? null : "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 result = Result.ConnectionError;
-                error = e.Message;
             }
             _done = true;
         }
-
-        public void Dispose() { }
     }
 }
