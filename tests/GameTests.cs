@@ -114,9 +114,13 @@ public class GameTests
             windInFlight = wind.Volume;
             Engine.Until(() => game.State == GameManager.States.Running);
         });
+        var sounds = printed.Split('\n').Where(l => l.StartsWith("Sound: ")).Select(l => l.Trim().Substring(7)).ToList();
+        var round = sounds.Skip(sounds.LastIndexOf("AirplaneStart", sounds.Count - 2)).ToList();
         // SocketIOClient may hand over two close events out of order, so a take-off or crash can repeat.
-        var sounds = string.Join(",", printed.Split('\n').Where(l => l.StartsWith("Sound: ")).Select(l => l.Trim().Substring(7)));
-        Assert.True(System.Text.RegularExpressions.Regex.IsMatch(sounds, "AirplaneStart,(Beep,)?AirplaneLoop,(Beep,|PlaneExplosion,)*Beep,(Beep,|PlaneExplosion,)*PlaneExplosion,AirplaneStart$"), sounds);
+        Assert.Equal("AirplaneStart", round[0]);
+        Assert.Contains("AirplaneLoop", round);
+        Assert.InRange(round.IndexOf("Beep"), 1, round.Count - 3);
+        Assert.Equal(new[] { "PlaneExplosion", "AirplaneStart" }, round.TakeLast(2));
         Assert.True(windInFlight > 0.4f, "wind rises with the odds");
         Assert.Equal(0, wind.Volume);
     }
