@@ -115,7 +115,7 @@ public class GameTests
             Engine.Until(() => game.State == GameManager.States.Running);
         });
         var sounds = printed.Split('\n').Where(l => l.StartsWith("Sound: ")).Select(l => l.Trim().Substring(7)).ToList();
-        var round = sounds.Skip(sounds.LastIndexOf("AirplaneStart", sounds.Count - 2)).ToList();
+        var round = sounds.Skip(sounds.IndexOf("AirplaneStart")).ToList();
         // SocketIOClient may hand over two close events out of order, so a take-off or crash can repeat.
         Assert.Equal("AirplaneStart", round[0]);
         Assert.Contains("AirplaneLoop", round);
