@@ -1,6 +1,5 @@
 // Test helpers: an empty scene on the engine stand-in, frames run on the test's thread.
 using System;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -26,15 +25,7 @@ static class Engine
     public static bool Until(Func<bool> condition, float seconds = 10) => EngineHost.Run(condition, seconds);
 
     /// <summary>Reads a field, private ones included.</summary>
-    public static T Get<T>(object target, string field)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) return (T)info.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    public static T Get<T>(object target, string field) => (T)Scenes.Field(target, field).GetValue(target);
 }
 
 /// <summary>The example's scenes on the engine stand-in, with the stand-in server.</summary>

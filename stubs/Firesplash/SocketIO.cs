@@ -33,7 +33,7 @@ namespace Firesplash.GameDevAssets.SocketIO
             if (!_handlers.TryGetValue(eventName, out var list))
             {
                 _handlers[eventName] = list = new List<Action<string>>();
-                _client?.On(eventName, response => Enqueue(eventName, response));
+                if (_client != null) Listen(eventName);
             }
             list.Add(callback);
         }
@@ -42,10 +42,7 @@ namespace Firesplash.GameDevAssets.SocketIO
         {
             _client = new SocketIOClient.SocketIO(targetAddress, new SocketIOOptions { Reconnection = enableReconnect });
             foreach (var eventName in _handlers.Keys)
-            {
-                var name = eventName;
-                _client.On(name, response => Enqueue(name, response));
-            }
+                Listen(eventName);
             _client.ConnectAsync();
         }
 
@@ -63,6 +60,8 @@ namespace Firesplash.GameDevAssets.SocketIO
         {
             while (_queue.TryDequeue(out var action)) action();
         }
+
+        private void Listen(string eventName) => _client.On(eventName, response => Enqueue(eventName, response));
 
         private void Enqueue(string eventName, SocketIOResponse response)
         {

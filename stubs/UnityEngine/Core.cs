@@ -33,7 +33,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool isAsset;
 
-        public Transform transform { get; private set; }
+        public Transform transform { get; }
         public bool activeSelf { get; private set; } = true;
 
         public bool activeInHierarchy =>
@@ -67,14 +67,6 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(req.type) == null)
                     AddComponent(req.type);
-            if (type == typeof(RectTransform) && !(transform is RectTransform))
-            {
-                var rect = new RectTransform { gameObject = this };
-                rect.CopyFrom(transform);
-                components[components.IndexOf(transform)] = rect;
-                transform = rect;
-                return rect;
-            }
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
             components.Add(component);
@@ -160,17 +152,6 @@ namespace UnityEngine
             _parent.children.Remove(this);
             _parent.children.Insert(0, this);
         }
-
-        internal void CopyFrom(Transform other)
-        {
-            _parent = other._parent;
-            if (_parent != null)
-                _parent.children[_parent.children.IndexOf(other)] = this;
-            children.AddRange(other.children);
-            localPosition = other.localPosition;
-            localScale = other.localScale;
-            eulerAngles = other.eulerAngles;
-        }
     }
 
     public class RectTransform : Transform
@@ -222,7 +203,7 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public virtual bool isDone { get; internal set; }
+        public virtual bool isDone => true;
     }
 
     /// <summary>The host's side of the engine: scenes, frames, keys, assets and quitting.</summary>
@@ -327,7 +308,6 @@ namespace UnityEngine
 
         internal static void RequestLoad(int buildIndex) => pendingScene = buildIndex;
         internal static void RequestQuit() => quitRequested = true;
-        internal static float Now => (float)clock.Elapsed.TotalSeconds;
 
         private static bool IsLive(MonoBehaviour mb) => !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
 

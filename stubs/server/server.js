@@ -141,8 +141,8 @@ function readBody(req) {
 }
 
 function login(body, res) {
-  const found = users.find((u) => u.username === body.username && u.password === body.password);
   if (!body.username || !body.password) return send(res, 400, { message: 'Username and password are required' });
+  const found = users.find((u) => u.username === body.username && u.password === body.password);
   if (!found) return send(res, 401, { message: 'Incorrect username or password' });
   const token = (hours) => ({
     token: crypto.randomBytes(24).toString('hex'),
