@@ -1,5 +1,5 @@
 /*
- * Drives the game's audio from GameManager. On enable it adds an airplane looper, a looping wind
+ * Drives the game's audio from GameManager. On first enable it adds an airplane looper, a looping wind
  * source and three one-shot sfx sources to this object. State-change events restart or stop the
  * engine and fire the beep and the explosion, while Update reads the current odds each frame to
  * set engine and wind volumes. Clips and their base volumes come from two parallel arrays indexed
@@ -46,7 +46,8 @@ public class AudioManager : MonoSingleton<AudioManager>
 
     private void OnEnable()
     {
-        RegisterSources();
+        if (_airplaneAudio == null)
+            RegisterSources();
         GameManager.OnGameStateChanged += OnGameStateChanged;
     }
 

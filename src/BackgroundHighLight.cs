@@ -31,7 +31,7 @@ public class BackgroundHighlight : MonoBehaviour
         
         var wantedBackgroundColor = GetColor(_gain);
         //NASTY
-        wantedBackgroundColor.a = 100;
+        wantedBackgroundColor.a = 100 / 255f;
 
 
         _backgroundHighlight.color = Color.Lerp(_backgroundHighlight.color, wantedBackgroundColor, Time.deltaTime * 2);

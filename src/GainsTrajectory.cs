@@ -68,6 +68,7 @@ public class GainsTrajectory : MonoBehaviour
 
     private void ChangeState(TrajectoryState newState)
     {
+        _state = newState;
         switch (newState)
         {
             case TrajectoryState.Inactive:

@@ -313,6 +313,7 @@ public class GameManager : MonoBehaviour
             activityBar.indicator.gameObject.SetActive(false);
 
             activityBars.Add(activityBar);
+            Array.Clear(frequencies, 0, frequencies.Length);
             foreach (var item in betActivity)
             {
                 if (item.multiplier <= 1.5f)

@@ -131,7 +131,7 @@ public class JackpotAnimController : MonoBehaviour
 
         // Resets the board, the type label and every dial offset, so each run starts from the same
         // state.
-        SetYpos(_infoBoardTransform, 0);
+        SetYpos(_infoBoardTransform, _infoBoardBasePos);
         _jackpotTypeGroup.alpha = 0f;
         for (int i = 0; i < _dialMaterials.Length; i++)
         {

@@ -56,7 +56,7 @@ public class JackpotManager : MonoBehaviour
             cashierId = GameManager.UserData.Id,
             gameType = GameManager.GameType
         };
-        UnityWebRequest request = SocketManager.CreateRequest(JackpotContributionApi, JsonUtility.ToJson(body), "POST");
+        using UnityWebRequest request = SocketManager.CreateRequest(JackpotContributionApi, JsonUtility.ToJson(body), "POST");
         // The send is not awaited. The loop below yields until isDone is true.
         request.SendWebRequest();
 

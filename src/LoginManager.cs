@@ -102,7 +102,7 @@ public class LoginManager : MonoBehaviour
 
         string url = (Environment.GetEnvironmentVariable("AUTH_SERVICE") ?? "https://auth-service.example") + "/v1/auth/login";
 
-        UnityWebRequest webRequest = UnityWebRequest.Post(url, form);
+        using UnityWebRequest webRequest = UnityWebRequest.Post(url, form);
 
         // Yielding the send operation suspends the coroutine until the request completes.
         yield return webRequest.SendWebRequest();
@@ -119,11 +119,13 @@ public class LoginManager : MonoBehaviour
         }
         else if (webRequest.result == UnityWebRequest.Result.ConnectionError)
         {
+            loadingScreen.SetActive(false);
             errorMessageText.text = "Connection error";
             Debug.Log("Communication failed");
         }
         else
         {
+            loadingScreen.SetActive(false);
             // On other failures, the server's "message" field is shown when the body is JSON that
             // contains it. Otherwise any parse or lookup exception falls back to the raw response
             // body.

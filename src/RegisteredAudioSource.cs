@@ -34,6 +34,7 @@ public class RegisteredAudioSource
     public void SetClip(SoundClips clip, bool loop = false)
     {
         AudioSource.Stop();
+        _clip = clip;
         AudioSource.clip = MonoSingleton<AudioManager>.instance.GetClip(clip);
         AudioSource.loop = loop;
     }

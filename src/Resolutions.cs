@@ -44,7 +44,7 @@ public static class Resolutions
 
     public static void LoadResolutionSettings(string fsKey)
     {
-        if (PlayerPrefs.GetInt(fsKey) == 0)
+        if (!PlayerPrefs.HasKey(fsKey))
         {
             PlayerPrefs.SetInt(ResolutionSettings.ResKey, (int)Res._1366x768);
             PlayerPrefs.SetInt(fsKey, 1);

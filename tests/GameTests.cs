@@ -25,6 +25,7 @@ public class GameTests
     {
         var login = Game.LoginScreen();
         var error = Engine.Get<TMP_Text>(login, "errorMessageText");
+        var loading = Engine.Get<GameObject>(login, "loadingScreen");
         login.Login();
         Assert.Equal("Please enter username", error.text);
         login.EnterUsername("cashier1");
@@ -36,6 +37,7 @@ public class GameTests
         login.Login();
         Assert.True(Engine.Until(() => error.text != ""), "an answer");
         Assert.Equal("Incorrect username or password", error.text);
+        Assert.False(loading.activeSelf);
 
         Environment.SetEnvironmentVariable("AUTH_SERVICE", "http://127.0.0.1:9");
         try
@@ -43,6 +45,7 @@ public class GameTests
             login.Login();
             Assert.True(Engine.Until(() => error.text != ""), "an answer");
             Assert.Equal("Connection error", error.text);
+            Assert.False(loading.activeSelf);
         }
         finally { Environment.SetEnvironmentVariable("AUTH_SERVICE", Server.Url); }
         Assert.NotNull(Game.Find<LoginManager>());
@@ -154,7 +157,7 @@ public class GameTests
         Assert.Equal("1.01x", winner.multiplier.text);
         Assert.Equal("-", winner.win.text);
         Assert.Equal(1f, game.OddFrequencies[0].fillAmount);
-        Assert.Equal(0.5f, game.OddFrequencies[9].fillAmount);
+        Assert.Equal(1f, game.OddFrequencies[9].fillAmount);
         Assert.Equal(0f, game.OddFrequencies[4].fillAmount);
 
         Assert.True(Engine.Until(() => game.State == GameManager.States.Crashed));
@@ -168,6 +171,12 @@ public class GameTests
         Assert.Empty(game.activityBars);
         Assert.False(winner.gameObject.activeSelf);
         Assert.Equal(2, game.ActivityContent.transform.childCount);
+
+        Game.NextCountdown(game);
+        Assert.True(Server.Post("/bets", $"{{\"ticketId\":\"{ticket}N\",\"amountPlaced\":5,\"selectedOdd\":50}}").IsSuccessStatusCode);
+        Assert.True(Engine.Until(() => game.activityBars.Count == 1));
+        Assert.Equal(0f, game.OddFrequencies[0].fillAmount);
+        Assert.Equal(1f, game.OddFrequencies[9].fillAmount);
     }
 
     [Fact]

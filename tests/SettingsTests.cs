@@ -67,6 +67,11 @@ public class SettingsTests
         Assert.False(Screen.fullScreen);
         Assert.Equal(0, PlayerPrefs.GetInt(ResolutionSettings.FullScreenKey));
         Assert.False(Engine.Get<Image>(resolution, "_fullscreenCheckbox").enabled);
+        EngineHost.Start(1);
+        Engine.Frames(2);
+        Assert.Equal((1366, 768, false), (Screen.width, Screen.height, Screen.fullScreen));
+        resolution = Game.Find<ResolutionSettings>();
+        buttons = GameObjectButtons();
 
         bool? ratio = null;
         System.Action<bool> changed = value => ratio = value;

@@ -49,7 +49,7 @@ namespace UnityEngine.Networking
         public override bool isDone => webRequest.isDone;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -75,6 +75,13 @@ namespace UnityEngine.Networking
             uploadHandler = new UploadHandlerRaw(formData.data) { contentType = "application/x-www-form-urlencoded" },
             downloadHandler = new DownloadHandlerBuffer()
         };
+
+        /// <summary>Releases the handlers and their buffers; nothing native is held here.</summary>
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
+        }
 
         public void SetRequestHeader(string name, string value) => _headers[name] = value;
 
