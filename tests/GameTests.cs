@@ -1,4 +1,5 @@
-// The jobs J1 to J8 through the example's scenes, with the stand-in server.
+// Login, rounds, visuals, sound, odds history, bet activity, parachutes and jackpot rows, through
+// the example's scenes with the stand-in server.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -11,7 +12,7 @@ using Object = UnityEngine.Object;
 public class GameTests
 {
     [Fact]
-    public void J1_LoginOpensGameSceneWithTheUser()
+    public void LoginOpensGameSceneWithTheUser()
     {
         Game.LogIn();
         Assert.Equal("6501a1f0c1d2e3f4a5b6c7a1", GameManager.Id);
@@ -21,7 +22,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J1_LoginRefusesMissingAndWrongInputAndReportsNoServer()
+    public void LoginRefusesMissingAndWrongInputAndReportsNoServer()
     {
         var login = Game.LoginScreen();
         var error = Engine.Get<TMP_Text>(login, "errorMessageText");
@@ -52,7 +53,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J2_RoundsMoveThroughCountdownFlightAndCrash()
+    public void RoundsMoveThroughCountdownFlightAndCrash()
     {
         var game = Game.LogIn();
         var info = Game.Find<GameInfoManager>();
@@ -73,7 +74,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J3_PlaneTakesOffCrashesAndResetsWithTheScenery()
+    public void PlaneTakesOffCrashesAndResetsWithTheScenery()
     {
         var game = Game.LogIn();
         var plane = Game.Find<Airplane>();
@@ -105,7 +106,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J4_EngineBeepExplosionAndWindFollowTheRound()
+    public void EngineBeepExplosionAndWindFollowTheRound()
     {
         var game = Game.LogIn();
         var wind = Engine.Get<RegisteredAudioSource>(Game.Find<AudioManager>(), "_windAudio");
@@ -129,7 +130,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J5_PastCrashPointsShowAsColouredMultipliers()
+    public void PastCrashPointsShowAsColouredMultipliers()
     {
         var game = Game.LogIn();
         Game.NextCountdown(game);
@@ -143,7 +144,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J6_BetsShowAsRowsThatWinOrLoseAndClearNextRound()
+    public void BetsShowAsRowsThatWinOrLoseAndClearNextRound()
     {
         var game = Game.LogIn();
         Game.NextCountdown(game);
@@ -180,7 +181,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J7_WinningBetGetsParachuteWithAmountWhenSettingIsOn()
+    public void WinningBetGetsParachuteWithAmountWhenSettingIsOn()
     {
         Game.LoginScreen();
         PlayerPrefs.SetInt(ChuteManager.ChuteKey, 1);
@@ -196,7 +197,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J8_JackpotRowsShowTheCashiersAmounts()
+    public void JackpotRowsShowTheCashiersAmounts()
     {
         Game.LogIn();
         var expected = JArray.Parse(Server.Post("/cashier/v1/game/jackpot/agentContribution2",

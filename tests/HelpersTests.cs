@@ -1,4 +1,4 @@
-// J13 and J14: the debug listener and the public helpers.
+// The debug listener and the public helpers.
 using System;
 using System.Linq;
 using System.Text.Json;
@@ -12,7 +12,7 @@ using Xunit;
 public class HelpersTests
 {
     [Fact]
-    public void J13_SocketTestLogsDecryptedRoundsAndPassesJackpotsOn()
+    public void SocketTestLogsDecryptedRoundsAndPassesJackpotsOn()
     {
         Game.LogIn();
         Game.Find<SocketManager>().gameObject.SetActive(false);
@@ -39,7 +39,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public void J14_EmitWithAckGetsTheAnswerOrNullAfterTimeOut()
+    public void EmitWithAckGetsTheAnswerOrNullAfterTimeOut()
     {
         Game.LogIn();
         var socket = Game.Find<SocketManager>();
@@ -56,7 +56,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public void J14_AnimationEventHelperRelaysItsEvent()
+    public void AnimationEventHelperRelaysItsEvent()
     {
         Engine.Empty();
         var helper = new GameObject("Animated").AddComponent<AnimationEventHelper>();

@@ -1,4 +1,4 @@
-// J9: a jackpot drop from the game server plays the win sequence in the game scene.
+// A jackpot drop from the game server plays the win sequence in the game scene.
 using System;
 using TMPro;
 using UnityEngine;
@@ -7,7 +7,7 @@ using Xunit;
 public class JackpotDropTests
 {
     [Fact]
-    public void J9_DropPlaysTheWinSequenceAndResetsTheChains()
+    public void DropPlaysTheWinSequenceAndResetsTheChains()
     {
         Game.LogIn();
         var anim = Game.Find<JackpotAnimController>();

@@ -1,4 +1,4 @@
-// J10 to J12: the settings menu, the display settings and the two toggles, through the game scene.
+// The settings menu, the display settings and the two toggles, through the game scene.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,7 +15,7 @@ public class SettingsTests
     private static List<Content> Menus(SettingsMenu menu) => Engine.Get<List<Content>>(menu, "_menuContent");
 
     [Fact]
-    public void J10_KeysOpenMoveChooseGoBackCloseAndQuit()
+    public void KeysOpenMoveChooseGoBackCloseAndQuit()
     {
         Game.LogIn();
         var menu = Game.Find<SettingsMenu>();
@@ -55,7 +55,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void J11_FirstStartDefaultsToFullScreenAndTogglesAreKept()
+    public void FirstStartDefaultsToFullScreenAndTogglesAreKept()
     {
         Game.LogIn();
         Assert.Equal((1366, 768, true), (Screen.width, Screen.height, Screen.fullScreen));
@@ -91,7 +91,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void J12_ParachuteAndSimulatedBetTogglesAreSavedAndReadBack()
+    public void ParachuteAndSimulatedBetTogglesAreSavedAndReadBack()
     {
         var game = Game.LogIn();
         var buttons = GameObjectButtons();
