@@ -192,14 +192,13 @@ public class GameInfoManager : MonoBehaviour
     private string MaskString(string input)
     {
         return input.Length > 13
-            ? input.Substring(0, 10 - 0) + "*****" + input.Substring(input.Length - 3, input.Length - (input.Length - 3))
+            ? input.Substring(0, 10) + "*****" + input.Substring(input.Length - 3)
             : input;
     }
 
     private void HandleTimerInfo(float countDownTimer, float expectedTime)
     {
-        var f = countDownTimer / expectedTime;
-        _countDownFill.fillAmount = f;
+        _countDownFill.fillAmount = countDownTimer / expectedTime;
 
         var minutes = Mathf.FloorToInt(countDownTimer / 60F);
         var seconds = Mathf.FloorToInt(countDownTimer % 60F);

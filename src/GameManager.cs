@@ -383,7 +383,7 @@ public class GameManager : MonoBehaviour
             if (!activityBars[i].resolved && currentMultiplier >= betActivity[i].multiplier)
             {
                 activityBars[i].resolved = true;
-                betActivity[i].win = (float)(betActivity[i].stake * (betActivity[i].multiplier));
+                betActivity[i].win = betActivity[i].stake * betActivity[i].multiplier;
                 activityBars[i].indicator.gameObject.SetActive(true);
                 Color col = backHighlight.GetColor(currentMultiplier);
                 activityBars[i].indicator.color = col;

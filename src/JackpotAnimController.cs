@@ -162,7 +162,7 @@ public class JackpotAnimController : MonoBehaviour
                 // Offset = y·intensity + lerp(position, 0, y). A curve value of 0 gives
                 // dialPositions[i], and a value of 1 gives exactly _spinintensity. With position
                 // 0.3, intensity 3 and y=0.5, the offset is 1.5+0.15=1.65.
-                _dialMaterials[i].mainTextureOffset = new Vector2(0, +yValue * _spinintensity + Mathf.Lerp(dialPositions[i], 0, yValue));
+                _dialMaterials[i].mainTextureOffset = new Vector2(0, yValue * _spinintensity + Mathf.Lerp(dialPositions[i], 0, yValue));
             }
 
             // t runs beyond 1 here, but Mathf.Lerp clamps it, so the wind holds its final strength

@@ -77,7 +77,7 @@ public class SocketManager : MonoBehaviour
     {
         List<RoundBet> newBets = new List<RoundBet>();
         string[] amounts = new string[] { "10", "50", "100", "200", "500", "1000", "1500", "2000", "5000", "10000" };
-        string[] stakeAmounts = new string[] { "1.2", "1.5", "2", "2.5", "3", "5", "10", "15", "20", "50" };
+        string[] selectedOdds = new string[] { "1.2", "1.5", "2", "2.5", "3", "5", "10", "15", "20", "50" };
         for (int i = 0; i < howMany; i++)
         {
             RoundBet bet = new RoundBet
@@ -85,7 +85,7 @@ public class SocketManager : MonoBehaviour
                 ticketId = DateTime.Now.ToString("ddMMyyHHmmss") + i.ToString(),
                 roundId = GameManager.Instance.roundId,
                 amountPlaced = amounts[UnityEngine.Random.Range(0, amounts.Length)],
-                selectedOdd = stakeAmounts[UnityEngine.Random.Range(0, stakeAmounts.Length)],
+                selectedOdd = selectedOdds[UnityEngine.Random.Range(0, selectedOdds.Length)],
                 id = "1",
             };
             newBets.Add(bet);
